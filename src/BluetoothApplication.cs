@@ -266,7 +266,7 @@ namespace Agilent.SA.Bluetooth
 			m_isCaptureBufferValid.Value = m_isCaptureBufferValid.DefaultValue;
 			m_isCaptureBufferValid.SaveRecallType = SaveRecallType.None;
 
-			m_currentMeasToCaptureBuffer = new ImmediateAction();
+			m_currentMeasToCaptureBuffer = new ImmediateAction(new DoCurrentMeasToCaptureBufferDelegate(DoCurrentMeasToCaptureBuffer));
 			DataDictionary.Add("Current Meas To Capture Buffer", m_currentMeasToCaptureBuffer);
 			ScpiExtender.SetImmediateActionCommand(m_currentMeasToCaptureBuffer, "[:SENSe]:FEED:DATA:STORe");
 			ScpiExtender.SetImmediateActionCommand(m_currentMeasToCaptureBuffer, "[:SENSe]:FEED:SOURce:STORe");
@@ -287,6 +287,7 @@ namespace Agilent.SA.Bluetooth
 			m_optAttenMinClip.SaveRecallType = SaveRecallType.None;
 
 			m_preselectorCenter = new ImmediateAction();
+			m_commonPreselCenter = new CommonPreselectorCenter(m_preselectorCenter);
 			DataDictionary.Add("Preselector Center", m_preselectorCenter);
 			if (IoUtils.PreselScpiAvailable)
 			{
@@ -447,6 +448,19 @@ namespace Agilent.SA.Bluetooth
 			{
 				this.DataDictionary.SafeGet<IBooleanParameter>("BBIQ Q Trigger Delay State").DefaultValue = val;
 			}
+		}
+
+		/// <summary>
+		/// Gives the trigger delays and their states the mode's defaults, and hooks the preset
+		/// handlers to the dictionary.
+		/// </summary>
+		private void InitializeDataObjectByMode()
+		{
+			SetDefaultTriggerDelays(_TriggerDelayDef);
+			SetDefaultTriggerDelayStates(_TriggerDelayStateDef);
+
+			DataDictionary.Presetting += DataDictionary_Presetting;
+			DataDictionary.Presetted += DataDictionary_Presetted;
 		}
 
 		private void InitializeDataObjects()
