@@ -33,7 +33,7 @@ namespace Agilent.Sa.SystemBase
 	public abstract class MainFormBase : Form
 	{
 		private const int KeyWidth = 180;
-		private readonly FlowLayoutPanel m_softKeys = new FlowLayoutPanel { Dock = DockStyle.Right, Width = KeyWidth + 10, FlowDirection = FlowDirection.TopDown, WrapContents = false };
+		private readonly FlowLayoutPanel m_softKeys = new FlowLayoutPanel { Dock = DockStyle.Right, Width = KeyWidth + 10, FlowDirection = FlowDirection.TopDown, WrapContents = false, BorderStyle = BorderStyle.FixedSingle };
 		private readonly FlowLayoutPanel m_hardKeys = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40 };
 		private readonly Dictionary<string, Action> m_hardKeyActions = new Dictionary<string, Action>();
 		private ScpiTree m_tree;
