@@ -36,11 +36,13 @@ namespace Agilent.Sa.SystemBase
 		private readonly FlowLayoutPanel m_softKeys = new FlowLayoutPanel { Dock = DockStyle.Right, Width = KeyWidth + 10, FlowDirection = FlowDirection.TopDown, WrapContents = false, BorderStyle = BorderStyle.FixedSingle };
 		private readonly FlowLayoutPanel m_hardKeys = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40 };
 		private readonly Dictionary<string, Action> m_hardKeyActions = new Dictionary<string, Action>();
+		private readonly Font m_titleFont;
 		private ScpiTree m_tree;
 
 		protected MainFormBase()
 		{
 			ClientSize = new Size(900, 560);
+			m_titleFont = new Font(Font, FontStyle.Bold);
 			Controls.Add(m_softKeys);
 			Controls.Add(m_hardKeys);
 			AddHardKey("Mode Setup", () => View.ProcessModeSetup());
@@ -116,7 +118,10 @@ namespace Agilent.Sa.SystemBase
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
+			{
 				PanelBase.CurrentChanged -= PanelBase_CurrentChanged;
+				m_titleFont.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 
@@ -149,7 +154,7 @@ namespace Agilent.Sa.SystemBase
 			SoftPanelInfo panel = PanelBase.Current;
 			if (panel == null)
 				return;
-			m_softKeys.Controls.Add(new Label { Text = panel.Title, Width = KeyWidth, Font = new Font(Font, FontStyle.Bold) });
+			m_softKeys.Controls.Add(new Label { Text = panel.Title, Width = KeyWidth, Font = m_titleFont });
 			foreach (ISoftKeyInfo key in panel.SoftKeys.Where(k => k.Visible))
 			{
 				IOneOfNMenuSoftKeyInfo oneOfN = key as IOneOfNMenuSoftKeyInfo;
