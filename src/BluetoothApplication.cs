@@ -653,8 +653,6 @@ namespace Agilent.SA.Bluetooth
 
 		private void AddBWCTriggerScpiNode()
 		{
-			ScpiNode nodeTrigSeq = m_tree.FindNode("TRIGger:SEQuence");
-
 			m_TriggerDelayDataElement = new TimeDataElement(_TriggerDelayDef, AccuracyFactory.Relative(10), _TriggerDelayMin, _TriggerDelayMax);
 			m_TriggerDelayDataElement.StepProvider = new LinearSequenceProvider(.000001);
 

@@ -42,9 +42,9 @@ namespace Agilent.SA.Bluetooth
             m_radioStdKey.LabelText1 = "Radio Standard";
             m_radioStdKey.AutoReturn = true;
             m_radioStdKey.Param = _dataDictionary.SafeGet<IEnumParameter>("RadioMode");
-            m_radioStdKey.Add((BtModeStateFactory.RadioStd)BtModeStateFactory.RadioStd.BT, HelpTopicStrings.Bt_Panel_ModeSetup_RadioStd_BT);
-            m_radioStdKey.Add((BtModeStateFactory.RadioStd)BtModeStateFactory.RadioStd.BLE, HelpTopicStrings.Bt_Panel_ModeSetup_RadioStd_BLE);
-            m_radioStdKey.Add((BtModeStateFactory.RadioStd)BtModeStateFactory.RadioStd.BLR, HelpTopicStrings.Bt_Panel_ModeSetup_RadioStd_BLR);
+            m_radioStdKey.Add(BtModeStateFactory.RadioStd.BT, HelpTopicStrings.Bt_Panel_ModeSetup_RadioStd_BT);
+            m_radioStdKey.Add(BtModeStateFactory.RadioStd.BLE, HelpTopicStrings.Bt_Panel_ModeSetup_RadioStd_BLE);
+            m_radioStdKey.Add(BtModeStateFactory.RadioStd.BLR, HelpTopicStrings.Bt_Panel_ModeSetup_RadioStd_BLR);
             m_radioStdKey.HelpContext = HelpTopicStrings.Bt_Panel_ModeSetup_RadioStd;
             m_radioStdKey.ApplyProperties();
             Add(m_radioStdKey);
