@@ -712,16 +712,16 @@ namespace Agilent.SA.Bluetooth
 			//
 			ScpiNode nodeParent = m_tree.FindNode(ScpiStrings.TrigSeqDelay);
 			// The state element defaults to on.
-			BooleanDataElement bE = new BooleanDataElement(true);
+			BooleanDataElement triggerDelayState = new BooleanDataElement(true);
 
 			BluetoothApplication.CommandTriggerDelayStateDelegate cmdTrigDelayStateDelegate   = new CommandTriggerDelayStateDelegate(this.SetTriggerDelayStates);
 			BluetoothApplication.QueryTriggerDelayStateDelegate   queryTrigDelayStateDelegate = new QueryTriggerDelayStateDelegate(this.GetTriggerDelayState);
 
 			// Next Create the uiaction object to call the measurement level implementation method
-			CommandUIAction cmdUIActionDelayS = new CommandUIAction(cmdTrigDelayStateDelegate, null, bE);
-			QueryUIAction qryUIActionDelayS = new QueryUIAction(queryTrigDelayStateDelegate, null, bE);
-			ScpiCommand cmdDelayS = new ScpiCommand(new BoolParameter(bE), cmdUIActionDelayS);
-			ScpiQuery qryDelayS = new ScpiQuery(null, qryUIActionDelayS, new BoolParameter(bE));
+			CommandUIAction cmdUIActionDelayS = new CommandUIAction(cmdTrigDelayStateDelegate, null, triggerDelayState);
+			QueryUIAction qryUIActionDelayS = new QueryUIAction(queryTrigDelayStateDelegate, null, triggerDelayState);
+			ScpiCommand cmdDelayS = new ScpiCommand(new BoolParameter(triggerDelayState), cmdUIActionDelayS);
+			ScpiQuery qryDelayS = new ScpiQuery(null, qryUIActionDelayS, new BoolParameter(triggerDelayState));
 
 			nodeParent.AddChild(new ScpiNode(ScpiStrings.TriggerDelayState, cmdDelayS, qryDelayS));
 		}
